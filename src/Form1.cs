@@ -23,7 +23,7 @@ namespace TorreNo
         private NotifyIcon trayIcon;
         private ContextMenuStrip trayMenu;
         private System.Threading.CancellationTokenSource cts;
-        private SignalRClientService _signalRService = new SignalRClientService("https://notifications.example/notificationHub");
+        private SignalRClientService _signalRService = new SignalRClientService(System.Configuration.ConfigurationManager.AppSettings["NotificationHubUrl"]);
 
         public Form1()
         {
@@ -437,7 +437,7 @@ namespace TorreNo
 
                 using (HttpClient client = new HttpClient())
                 {
-                    string downloadUrl = "https://download.anydesk.com/AnyDesk.exe";
+                    string downloadUrl = System.Configuration.ConfigurationManager.AppSettings["AnyDeskDownloadUrl"];
                     string fileName = Path.GetFileName(downloadUrl);
                     string filePath = Path.Combine(Path.GetTempPath(), fileName);
 

@@ -8,7 +8,7 @@ namespace TorreNo
     [Obsolete("SignalRClientService sınıfını kullanın.")]
     public class NotificationListener
     {
-        private readonly SignalRClientService _service = new SignalRClientService("https://notify.vendor-site.example/notificationHub");
+        private readonly SignalRClientService _service = new SignalRClientService(System.Configuration.ConfigurationManager.AppSettings["NotificationHubUrl"]);
 
         /// <summary>
         /// Starts the wrapped service with no cancellation token. This class offers no way to stop
