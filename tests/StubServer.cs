@@ -61,9 +61,11 @@ public sealed class StubServer : IDisposable
         File.WriteAllText(UpdateJson, JsonSerializer.Serialize(info));
     }
 
-    public bool Logged(string text)
+    public bool Logged(string text) => LogLines().Any(line => line.Contains(text));
+
+    public List<string> LogLines()
     {
-        lock (_log) return _log.Any(line => line.Contains(text));
+        lock (_log) return _log.ToList();
     }
 
     public void Dispose()
