@@ -33,6 +33,92 @@ public class LedgerViewerTests
     private static string Text(string html) =>
         System.Text.RegularExpressions.Regex.Replace(System.Text.RegularExpressions.Regex.Replace(html, ">\\s+<", "><"), "<[^>]+>", "|");
 
+    private static readonly string Page = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "TorreNo", "WebView2_UserData", "page.html");
+
+    private static string Write(string xml)
+    {
+        string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
+        File.WriteAllText(path, xml);
+        return path;
+    }
+
+    /// <summary>Shows Form2 and waits until the browser stand-in has drawn its first page.</summary>
+    private static Form2 Open()
+    {
+        File.Delete(Page);
+        var form = new Form2();
+        form.Show();
+        var view = Ui.Field<Microsoft.Web.WebView2.WinForms.WebView2>(form, "webView21");
+        Ui.PumpUntil(() => Ui.Field<System.Drawing.Image>(view, "_page") != null, 60);
+        return form;
+    }
+
+    private static void Choose(Ui ui, Form2 form, string xmlPath)
+    {
+        File.Delete(Page);
+        ui.FileToChoose = xmlPath;
+        Ui.Call(form, "btnFile_Click", null, EventArgs.Empty);
+        Ui.PumpUntil(() => ui.FileToChoose == null && Ui.Field<Button>(form, "btnFile").Enabled);
+    }
+
+    [Fact]
+    public void Viewer_OpensWithTheOfflineWelcomePage()
+    {
+        Ui.Run(ui =>
+        {
+            using var form = Open();
+            Assert.Contains("Defter & Berat Görüntüleyici", File.ReadAllText(Page));
+        });
+    }
+
+    [Fact]
+    public void ChooseFile_ShowsTheTransformedLedgerWithTheLightStyle()
+    {
+        string bare = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "bare-test.xslt");
+        File.WriteAllText(bare, "<xsl:stylesheet version='1.0' xmlns:xsl='http://www.w3.org/1999/XSL/Transform'><xsl:template match='/'><p>bare</p></xsl:template></xsl:stylesheet>");
+        Ui.Run(ui =>
+        {
+            using var form = Open();
+            Choose(ui, form, Write(Ledger("defter", "yevmiye.xslt")));
+            Ui.PumpUntil(() => File.Exists(Page));
+            Assert.Matches("<head><style>html, body \\{ background-color: #ffffff !important;.*Yevmiye Defteri.*120.50", File.ReadAllText(Page).Replace("\n", ""));
+
+            Choose(ui, form, Write("<?xml-stylesheet type='text/xsl' href='bare-test.xslt'?><defter/>"));
+            Ui.PumpUntil(() => File.Exists(Page));
+            Assert.StartsWith("<style>", File.ReadAllText(Page));
+
+            Choose(ui, form, Write("<defter/>"));
+            Assert.Contains("tespit edilemedi", ui.Messages.Last());
+        });
+        File.Delete(bare);
+    }
+
+    [Fact]
+    public void SavePdf_WarnsBeforeAFileThenSavesBesideTheXml()
+    {
+        string explorer = Path.Combine(Path.GetTempPath(), "torreno-explorer.log");
+        File.Delete(explorer);
+        string stubs = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "stubs", "explorer"));
+        Environment.SetEnvironmentVariable("PATH", stubs + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+        Ui.Run(ui =>
+        {
+            using var form = Open();
+            Ui.Call(form, "btnPDF_Click", null, EventArgs.Empty);
+            Assert.Equal("Lütfen önce görüntülenecek bir XML dosyası seçiniz.", ui.Messages.Last());
+
+            string xml = Write(Ledger("defter", "kebir.xslt", "ledger"));
+            Choose(ui, form, xml);
+            string pdf = Path.ChangeExtension(xml, ".pdf");
+            ui.FileToChoose = pdf;
+            Ui.Call(form, "btnPDF_Click", null, EventArgs.Empty);
+            ui.WaitForMessage("PDF başarıyla kaydedildi", 60);
+            Assert.Equal(Path.GetFileName(pdf), ui.OfferedFile);
+            Assert.Contains(pdf, File.ReadAllText(explorer));
+            var text = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("pdftotext", $"\"{pdf}\" -") { UseShellExecute = false, RedirectStandardOutput = true });
+            Assert.Contains("SERMAYE", text.StandardOutput.ReadToEnd());
+        });
+    }
+
     [Fact]
     public void Journal_ShowsEveryLineInOrder()
     {

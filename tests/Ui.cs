@@ -18,11 +18,24 @@ public sealed class Ui : IDisposable
                 Messages.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(box));
                 box.DialogResult = answer;
             }
+            // An open or save dialog: note the file name it offers, then choose FileToChoose.
+            foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "DialogForm" && FileToChoose != null).ToList())
+            {
+                var name = dialog.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown);
+                OfferedFile = name.Text;
+                name.Text = FileToChoose;
+                FileToChoose = null;
+                dialog.Controls.OfType<Button>().First(b => b.Text == "Open" || b.Text == "Save").PerformClick();
+            }
         };
         _timer.Start();
     }
 
     public List<string> Messages { get; } = new List<string>();
+
+    public string FileToChoose { get; set; }
+
+    public string OfferedFile { get; private set; }
 
     // Mono's Windows Forms posts every continuation to the thread that first made a
     // synchronization context, so all the tests' forms live on this one thread.
