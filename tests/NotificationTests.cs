@@ -32,10 +32,11 @@ public class NotificationTests
     {
         Ui.Run(ui =>
         {
+            string hwid = DeviceIdentifier.GetHwid();
+            int connected = _server.Count("connected hwid=" + hwid), disconnected = _server.Count("disconnected hwid=" + hwid);
             var form = new Form1();
             form.Show();
-            string hwid = DeviceIdentifier.GetHwid();
-            Ui.PumpUntil(() => _server.Logged("connected hwid=" + hwid));
+            Ui.PumpUntil(() => _server.Count("connected hwid=" + hwid) > connected);
 
             string id = Push("{\"title\":\"Duyuru\",\"message\":\"Yeni sürüm\",\"topImg\":\"http://127.0.0.1:5181/a.png\",\"midImg\":\"http://127.0.0.1:5181/b.png\",\"botImg\":\"http://127.0.0.1:5181/c.png\",\"actionUrl\":\"http://127.0.0.1:5181/haber\",\"buttonTitle\":\"Aç\"}");
             Ui.PumpUntil(() => Toast("Duyuru") != null);
@@ -53,12 +54,12 @@ public class NotificationTests
 
             form.Close();
             Assert.False(form.Visible);
-            Assert.False(_server.Logged("disconnected hwid=" + hwid));
+            Assert.Equal(disconnected, _server.Count("disconnected hwid=" + hwid));
             var menu = Ui.Field<ContextMenuStrip>(form, "trayMenu");
             menu.Items[0].PerformClick();
             Assert.True(form.Visible);
             menu.Items[1].PerformClick();
-            Ui.PumpUntil(() => _server.Logged("disconnected hwid=" + hwid));
+            Ui.PumpUntil(() => _server.Count("disconnected hwid=" + hwid) > disconnected);
         });
     }
 
@@ -66,9 +67,11 @@ public class NotificationTests
     [Fact]
     public async Task NotificationListener_StartsTheSameService()
     {
-        int before = Regex.Matches(string.Join("\n", _server.LogLines()), "connected hwid").Count;
+        int Connections() => _server.Count("connected hwid");
+        int before = Connections();
         await new NotificationListener().StartListening();
-        Assert.True(Regex.Matches(string.Join("\n", _server.LogLines()), "connected hwid").Count > before);
+        for (int i = 0; i < 50 && Connections() == before; i++) await Task.Delay(100);
+        Assert.Equal(before + 1, Connections());
     }
 #pragma warning restore CS0618
 

@@ -61,11 +61,12 @@ public sealed class StubServer : IDisposable
         File.WriteAllText(UpdateJson, JsonSerializer.Serialize(info));
     }
 
-    public bool Logged(string text) => LogLines().Any(line => line.Contains(text));
+    public bool Logged(string text) => Count(text) > 0;
 
-    public List<string> LogLines()
+    /// <summary>How many log lines start with the text.</summary>
+    public int Count(string text)
     {
-        lock (_log) return _log.ToList();
+        lock (_log) return _log.Count(line => line.StartsWith(text));
     }
 
     public void Dispose()

@@ -101,9 +101,8 @@ public class UpdateServerTests : IDisposable
             var btn = Ui.Field<Button>(form, button);
             string text = btn.Text;
             Ui.Call(form, handler, btn, EventArgs.Empty);
+            Ui.PumpUntil(() => Ui.Field<ProgressBar>(form, "pbDownloadBar").Value == 100 && Ui.Field<Label>(form, "lblDownloadBar").Text.Contains($"({app}) : %100"));
             WaitForInstaller(app + "Setup.exe");
-            Assert.Equal(100, Ui.Field<ProgressBar>(form, "pbDownloadBar").Value);
-            Assert.Contains($"({app}) : %100", Ui.Field<Label>(form, "lblDownloadBar").Text);
             Ui.PumpUntil(() => btn.Text == text);
             Assert.Contains($"{app} güncel değil!\nKurulu: 1.0\nSunucu: {Form1._updateInfo.dependencies[app]}", Assert.Single(ui.Messages));
         });
