@@ -1,4 +1,3 @@
-using System.Reflection;
 using TorreNo;
 
 public class LedgerViewerTests
@@ -23,8 +22,7 @@ public class LedgerViewerTests
     /// <summary>Does what "Dosya Seç (XML)" does with a chosen file: name, lookup, transform.</summary>
     private static string View(Form2 form, string xml)
     {
-        string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
-        File.WriteAllText(path, xml);
+        string path = Write(xml);
         string name = (string)Ui.Call(form, "ExtractXsltFileName", xml);
         return (string)Ui.Call(form, "TransformXmlToHtml", path, (string)Ui.Call(form, "FindXsltFilePath", name));
     }
