@@ -122,10 +122,14 @@ namespace TorreNo
             .Where(key => key != null)
             .SelectMany(key => key!.GetSubKeyNames().Select(name => key.OpenSubKey(name)))
             .Where(subKey => subKey != null)
-            .Select(subKey => new
+            .Select(subKey =>
             {
-                Name = subKey!.GetValue("DisplayName") as string,
-                VersionString = subKey.GetValue("DisplayVersion") as string
+                using (subKey)
+                    return new
+                    {
+                        Name = subKey!.GetValue("DisplayName") as string,
+                        VersionString = subKey.GetValue("DisplayVersion") as string
+                    };
             })
             .Where(x => !string.IsNullOrEmpty(x.Name) && x.Name.Contains(appName, StringComparison.OrdinalIgnoreCase))
             .Select(x => Version.TryParse(x.VersionString, out Version v) ? v : null)

@@ -200,17 +200,16 @@ namespace TorreNo
                 if (ofd.ShowDialog() != DialogResult.OK)
                     return;
 
-                // The path is stored before reading and transforming. A later failure still leaves
-                // it set, which makes the PDF button and the navigation handler treat a file as
-                // chosen.
-                _selectedXmlPath = ofd.FileName;
+                // The path is stored only once the file is shown, so a failed read or transform
+                // leaves the PDF button and the navigation handler with the last file shown.
+                string xmlPath = ofd.FileName;
 
                 try
                 {
                     this.Cursor = Cursors.WaitCursor;
                     btnFile.Enabled = false;
 
-                    string xmlContent = await File.ReadAllTextAsync(_selectedXmlPath);
+                    string xmlContent = await File.ReadAllTextAsync(xmlPath);
                     // The whole file is read as text only to find the stylesheet name. The
                     // transform reads the file from disk again.
                     string? xsltFileName = ExtractXsltFileName(xmlContent);
@@ -239,7 +238,7 @@ namespace TorreNo
                         return;
                     }
 
-                    string htmlResult = TransformXmlToHtml(_selectedXmlPath, xsltFilePath);
+                    string htmlResult = TransformXmlToHtml(xmlPath, xsltFilePath);
 
                     // The browser start-up is tried again here in case it failed at form load.
                     if (!await InitializeWebView2Async())
@@ -265,6 +264,7 @@ namespace TorreNo
                         htmlResult = injectStyles + htmlResult;
                     }
 
+                    _selectedXmlPath = xmlPath;
                     webView21.NavigateToString(htmlResult);
                 }
                 catch (Exception ex)
@@ -370,8 +370,7 @@ namespace TorreNo
         {
             try
             {
-                // Both a started core and a chosen file are required. The path alone does not
-                // prove that the transform succeeded.
+                // Both a started core and a file that was shown are required.
                 if (webView21.CoreWebView2 == null || string.IsNullOrWhiteSpace(_selectedXmlPath))
                 {
                     MessageBox.Show(
@@ -402,8 +401,16 @@ namespace TorreNo
                         btnPDF.Enabled = false;
 
                         // Null settings means the browser's default print settings are used for
-                        // the current page.
-                        await webView21.CoreWebView2.PrintToPdfAsync(sfd.FileName, null);
+                        // the current page. A false result means no PDF was written.
+                        if (!await webView21.CoreWebView2.PrintToPdfAsync(sfd.FileName, null))
+                        {
+                            MessageBox.Show(
+                                "PDF oluşturulamadı, dosya kaydedilmedi.",
+                                "Hata",
+                                MessageBoxButtons.OK,
+                                MessageBoxIcon.Error);
+                            return;
+                        }
 
                         if (File.Exists(sfd.FileName))
                         {

@@ -106,6 +106,12 @@ public class LedgerViewerTests
 
             string xml = Write(Ledger("defter", "kebir.xslt", "ledger"));
             Choose(ui, form, xml);
+            // Nothing can be written under /proc, not even by root: printing returns false.
+            ui.FileToChoose = "/proc/torreno-test.pdf";
+            Ui.Call(form, "btnPDF_Click", null, EventArgs.Empty);
+            ui.WaitForMessage("PDF oluşturulamadı", 60);
+            Assert.False(File.Exists(explorer));
+
             string pdf = Path.ChangeExtension(xml, ".pdf");
             ui.FileToChoose = pdf;
             Ui.Call(form, "btnPDF_Click", null, EventArgs.Empty);
