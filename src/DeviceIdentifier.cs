@@ -39,7 +39,7 @@ public static class DeviceIdentifier
             // Disk 0 is tried first, so the identifier does not change when other drives are
             // attached or reordered.
             using var searcher = new ManagementObjectSearcher("SELECT SerialNumber, MediaType, Index FROM Win32_DiskDrive WHERE Index = 0 OR Index IS NULL");
-            foreach (ManagementObject drive in searcher.Get().Cast<ManagementObject>())
+            foreach (ManagementObject drive in searcher.Get())
             {
                 string? serial = drive["SerialNumber"]?.ToString()?.Trim();
                 if (!string.IsNullOrEmpty(serial))
@@ -51,7 +51,7 @@ public static class DeviceIdentifier
             // If disk 0 reports no serial, the first drive in enumeration order that has one is
             // used.
             using var fallbackSearcher = new ManagementObjectSearcher("SELECT SerialNumber FROM Win32_DiskDrive");
-            foreach (ManagementObject drive in fallbackSearcher.Get().Cast<ManagementObject>())
+            foreach (ManagementObject drive in fallbackSearcher.Get())
             {
                 string? serial = drive["SerialNumber"]?.ToString()?.Trim();
                 if (!string.IsNullOrEmpty(serial))
@@ -72,7 +72,7 @@ public static class DeviceIdentifier
         try
         {
             using var searcher = new ManagementObjectSearcher("SELECT SerialNumber FROM Win32_BaseBoard");
-            foreach (ManagementObject board in searcher.Get().Cast<ManagementObject>())
+            foreach (ManagementObject board in searcher.Get())
             {
                 string? serial = board["SerialNumber"]?.ToString()?.Trim();
                 if (!string.IsNullOrEmpty(serial))
