@@ -155,7 +155,7 @@ namespace TorreNo
             cts = new System.Threading.CancellationTokenSource();
 
             // Program açılır açılmaz arka plan servisleri başlatılır, burada UI işlemi yok
-            var bgTask = Task.Run(() => BackgroundLoop(cts.Token));
+            _ = Task.Run(() => BackgroundLoop(cts.Token));
 
             _signalRService.OnNotificationReceived += (notificationId, title, message, topImg, midImg, botImg, actionUrl, buttonTitle) =>
             {
